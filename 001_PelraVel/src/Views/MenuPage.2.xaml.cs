@@ -1,10 +1,8 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using PelraVel.Classes;
 using Acr.UserDialogs;
 using Telerik.XamarinForms.DataControls.ListView;
-using PelraVel.Classes.Queries;
 
 namespace PelraVel.Views
 {

@@ -4,11 +4,9 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using PelraVel.Device;
 using PelraVel.Models;
 using PelraVel.Services;
 using PelraVel.ViewModels;
-using Telerik.XamarinForms.Common.DataSync;
 using PelraVel.Helper;
 using System.Windows.Input;
 using Xamarin.Forms.Internals;
