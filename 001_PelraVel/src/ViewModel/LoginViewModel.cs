@@ -94,7 +94,7 @@ namespace PelraVel.ViewModel
                                             Xamarin.Forms.Application.Current.Properties[Constants.App_Prop_IsUserLoggedIn] = "true";
                                             UserId = result.Id;
                                             Xamarin.Forms.Application.Current.Properties[Constants.App_Prop_UserId] = result.Id;
-                                            Xamarin.Forms.Application.Current.Properties[Constants.App_Prop_AccessType] = result.Id;
+                                            Xamarin.Forms.Application.Current.Properties[Constants.App_Prop_AccessType] = result.AccessType;
                                             Xamarin.Forms.Application.Current.Properties[Constants.App_Prop_UserName] = result.Email;
                                             Xamarin.Forms.Application.Current.Properties[Constants.App_Prop_DisplayName] = result.EmployeeName;
                                             Xamarin.Forms.Application.Current.Properties[Constants.App_Prop_Designation] = result.Designation;
@@ -105,13 +105,14 @@ namespace PelraVel.ViewModel
                                             NavigateToLandingPage();
                                         }
                                         else
+                                        {
                                             Msg = "Invalid Credentials";
+                                            DisplayInvalidLoginPrompt();
+                                        }
                                     }
                                 }
                             });
                         }
-                        if (Msg == "Invalid Credentials")
-                            await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(Constants.Msg_Heading_Info, "Invalid Credentials", Constants.Msg_Options_Ok);
                     }
                     catch (Exception)
                     {
