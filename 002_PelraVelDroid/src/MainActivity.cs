@@ -26,6 +26,9 @@ namespace PelraVel.Droid
     public class MainActivity : global::Xamarin.Forms.Platform.Android.FormsAppCompatActivity
 #pragma warning restore SA0001 // XML comment analysis is disabled due to project configuration
     {
+        // The store listing address prefix: setting PELRAVEL_STORE_URL, else the Play Store's.
+        private static string StoreUrl => Environment.GetEnvironmentVariable("PELRAVEL_STORE_URL") ?? "https://play.google.com/store/apps/details?id=";
+
         // Called when the activity is first created.
         protected override void OnCreate(Bundle savedInstanceState)
         {
@@ -93,7 +96,7 @@ namespace PelraVel.Droid
                         using (var client = new WebClient())
                         {
                             htmlCode = client.DownloadString(
-                                "https://play.google.com/store/apps/details?id=" + PackageName + "&hl=en");
+                                StoreUrl + PackageName + "&hl=en");
                         }
 
                         var document = new HtmlAgilityPack.HtmlDocument();

@@ -1,5 +1,6 @@
 // Stand-in for Telerik UI for Xamarin's RadSlideView (not served here): a row of slides, one of
-// them selected; the device stand-in's screen lists the items and sets SelectedIndex.
+// them selected (the first at start); the device stand-in's screen lists the items and sets
+// SelectedIndex.
 using System.Collections;
 using Xamarin.Forms;
 
@@ -8,7 +9,7 @@ namespace Telerik.XamarinForms.Primitives
     public class RadSlideView : View
     {
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(RadSlideView));
-        public static readonly BindableProperty SelectedIndexProperty = BindableProperty.Create(nameof(SelectedIndex), typeof(int), typeof(RadSlideView), -1, BindingMode.TwoWay);
+        public static readonly BindableProperty SelectedIndexProperty = BindableProperty.Create(nameof(SelectedIndex), typeof(int), typeof(RadSlideView), 0, BindingMode.TwoWay);
 
         public IEnumerable ItemsSource
         {

@@ -1,0 +1,77 @@
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xunit;
+
+namespace PelraVel.Tests
+{
+    // J1 start, J2 update check, J5 exit on back: the app started through MainActivity and driven on the screen.
+    public class StartUpdateBackTests
+    {
+        const string Listing = "https://play.google.com/store/apps/details?id=com.sylero.pelravel";
+
+        [Fact]
+        public async Task J1_FirstStartShowsLoginAndSeedsKeys_SavedLoginShowsMainPageAfterRestart()
+        {
+            using var app = new AppHarness();
+            var screen = app.WaitFor("button: Login");
+            Assert.Contains("entry RadUserNm", screen);
+            Assert.DoesNotContain("[dialog]", screen);
+            var keys = app.OnMain(() => string.Join(",", Application.Current.Properties.Keys.OrderBy(k => k)));
+            Assert.Equal("AccessType,AppUserId,AppUserMobile,AppUserName,Department,Designation,DisplayName,IsAppUserLoggedIn", keys);
+
+            await app.OnMain(() => { Application.Current.Properties["IsAppUserLoggedIn"] = "true"; return Application.Current.SavePropertiesAsync(); });
+            app.Restart();
+            screen = app.WaitFor("== Menu ==");
+            Assert.DoesNotContain("button: Login", screen);
+        }
+
+        [Fact]
+        public void J2_NewerStoreVersionAsksToUpdate_YesOpensTheListing()
+        {
+            using var app = new AppHarness(before: h => h.Data.StoreVersion = "1.1");
+            app.WaitFor("[dialog] New Update: You must download the newest version of this App.");
+            var screen = app.Do("answer Yes");
+            Assert.Contains("[opened] " + Listing, screen);
+            Assert.Equal(new[] { Listing }, app.Opened);
+        }
+
+        [Fact]
+        public void J2_SameStoreVersionShowsNoDialog()
+        {
+            using var app = new AppHarness();
+            var screen = app.WaitFor("button: Login");
+            Assert.DoesNotContain("New Update", screen);
+            Assert.DoesNotContain("[toast]", screen);
+        }
+
+        [Fact]
+        public void J2_UnreachableStoreShowsToastAndDialog_NoEndsTheProcess()
+        {
+            using var app = new AppHarness(storeUrl: "http://127.0.0.1:1/store/apps/details?id=");
+            var screen = app.WaitFor("[dialog] New Update");
+            Assert.Contains("[toast] Trouble validating app version for Update.. Check your internet connection", screen);
+            screen = app.Do("answer No");
+            Assert.True(app.Ended);
+            Assert.Contains("[process ended]", screen);
+        }
+
+        [Fact]
+        public void J5_BackOnMainPageAsksToExit_CancelStays_YesSavesSettings()
+        {
+            using var app = new AppHarness();
+            app.Login("ravi", "Ravi@123");
+            app.Do("back");
+            app.WaitFor("[dialog] Alert: Do You Wish to Exit Application ? [Yes] [Cancel]");
+            var screen = app.Do("answer Cancel");
+            Assert.DoesNotContain("[dialog]", screen);
+            Assert.Contains("== Menu ==", screen);
+
+            app.OnMain(() => Application.Current.Properties["Designation"] = "Unsaved change");
+            app.Do("back");
+            app.Do("answer Yes");
+            app.WaitFor(s => File.ReadAllText(Path.Combine(app.DataDir, "PropertyStore.json")).Contains("Unsaved change"));
+        }
+    }
+}
