@@ -403,6 +403,8 @@ namespace PelraVel.ViewModels
                                 if (result.code != 0 && result.code != -1)
                                 {                               
                                     await UserDialogs.Instance.AlertAsync(new AlertConfig { Message = Constants.Msg_Saved_Success, OkText = Constants.Msg_Options_Ok, Title = Constants.Msg_Heading_Alert });
+                                    ResetSalesEnquiry?.Invoke();
+                                    NavigateToHistory?.Invoke();
                                 }
                                 else if (result.code == -1)
                                 {

@@ -21,6 +21,10 @@ namespace PelraVel.Views
         SalesEnquiryViewModel vmodel;
         AlertConfig AlertConfig = new AlertConfig();
 
+        /// <summary>
+        /// Loading starts as soon as the page is built. The section buttons are enabled only once
+        /// GetCustomers has received its data.
+        /// </summary>
         public SalesEnquiry()
         {
 
@@ -52,12 +56,13 @@ namespace PelraVel.Views
             // The first panel is selected explicitly so that the site details section is the one
             // shown at start.
             SalesSlideView.SelectedIndex = 0;
+            LstPastFollowUp.ItemTemplate = CreateFollowupDetailTemplate();
             AlertConfig.SetMessage(Constants.Msg_Heading_Alert);
             AlertConfig.SetTitle(Constants.Msg_Heading_Alert);
             AlertConfig.SetOkText(Constants.Msg_Options_Ok);
-            // The toolbar is assumed to hold exactly two items: index 0 is kept when an existing
-            // enquiry is viewed, and index 1 is kept for a new one. Reordering the toolbar items
-            // in XAML changes which one is removed.
+            // The toolbar holds New, Reset and Save: an existing enquiry drops Reset (index 1), a
+            // new one drops New (index 0). Reordering the toolbar items in XAML changes which one
+            // is removed.
             if (SalesEnquiryViewModel.SelectedEnquiryId != 0)
             {
                 Title = "Sales Enquiry";
@@ -68,6 +73,7 @@ namespace PelraVel.Views
                 Title = "New Sales Enquiry";
                 ToolbarItems.RemoveAt(0);
             }
+            GetCustomers();
         }
 
         public void SetEnquiryDetails()
@@ -92,7 +98,7 @@ namespace PelraVel.Views
 
         public async Task NavigateToHistory()
         {
-            SalesEnquiryHistory history = new SalesEnquiryHistory();
+            SalesHistory history = new SalesHistory();
             await Navigation.PushAsync(history);
         }
         private void ResetControls()
@@ -115,8 +121,8 @@ namespace PelraVel.Views
                 ResponseResult rt = await vmodel.SaveSalesEnq();
                 int id = rt.code;
 
-                // Codes 0 and -1 are treated as a failed save; only other codes reset the form and
-                // open the history.
+                // The post is queued, so rt comes back before it runs (code 0): the view model
+                // itself resets the form and opens the history after "Saved Successfully".
                 if (rt.code != 0 && rt.code != -1 )
                 {
                     this.ResetControls();
