@@ -16,22 +16,11 @@ using Label = Xamarin.Forms.Label;
 
 namespace PelraVel.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SalesEnquiry : ContentPage
     {
         RadListView customerListView, statusListView, enquirySourceListView, enquiryTypeListView, reminderListView, buildingStatusListView, finalTapeListView, enquiryListView, contactsListView, followUpsListView, attachmentsListView;
         RadListView companyAddrListView;
         bool isNewEnquiry = false;
-
-        /// <summary>
-        /// Loading starts as soon as the page is built. The section buttons are enabled only once
-        /// GetCustomers has received its data.
-        /// </summary>
-        public SalesEnquiry()
-        {
-            InitializeComponent();
-            GetCustomers();
-        }
 
         /// <summary>
         /// Fetches every lookup list in one service call and builds one RadListView per section.
@@ -1856,5 +1845,159 @@ namespace PelraVel.Views
                 SuccessMessageLBL.Text = "";
             }
         }
+
+        #region Customer box: sections, views and the enquiry header
+
+        /// <summary>
+        /// Puts the list of section `code` (numbered as in customerBtn_Tapped) right under its
+        /// button and closes every other section. A list that replaces the one shown there (or is
+        /// shown for the first time) takes over what the tap asked of the shown one: open when that
+        /// was closed or absent, closed when it was open. Opening it wires its row handler, as the
+        /// toggles do. The list is named (StyleId) after its field.
+        /// </summary>
+        void ShowHideSections(int code)
+        {
+            RadListView[] lists = { customerListView, companyAddrListView, statusListView, enquirySourceListView, enquiryTypeListView, reminderListView, buildingStatusListView, finalTapeListView, enquiryListView, contactsListView, followUpsListView, attachmentsListView };
+            Button[] buttons = { CustomerBtn, CompanyAddrBtn, StatusBtn, EnquirySourceBtn, EnquiryTypeBtn, ReminderBtn, BuildingStatusBtn, FinalTapeBtn, EnquiryListBtn, ContactListBtn, FollowupsListBtn, AttachmentsListBtn };
+            string[] names = { "customerListView", "companyAddrListView", "statusListView", "enquirySourceListView", "enquiryTypeListView", "reminderListView", "buildingStatusListView", "finalTapeListView", "enquiryListView", "contactsListView", "followUpsListView", "attachmentsListView" };
+            EventHandler<ItemTapEventArgs>[] taps = { Customerlist_ItemSelected, CompanyAddressList_ItemSelected, Statuslist_ItemSelected, EnqSourcelist_ItemSelected, EnqTypelist_ItemSelected, Reminderlist_ItemSelected, BuildingStatuslist_ItemSelected, FinalTapelist_ItemSelected, Enquirylist_ItemSelected, Contactlist_ItemSelected, followUpsListView_ItemSelected, AttachmentsListView_ItemSelected };
+            for (int i = 0; i < lists.Length; i++)
+            {
+                RadListView shown = ShownList(buttons[i]);
+                if (i != code)
+                {
+                    if (lists[i] != null)
+                        lists[i].IsVisible = false;
+                    if (shown != null)
+                        shown.IsVisible = false;
+                    buttons[i].Text = "    Expand";
+                    continue;
+                }
+                Layout<View> parent = buttons[i].Parent as Layout<View>;
+                if (lists[i] == null || shown == lists[i] || parent == null)
+                    continue;
+                bool open = shown == null || !shown.IsVisible;
+                if (shown != null)
+                    parent.Children.Remove(shown);
+                lists[i].StyleId = names[i];
+                parent.Children.Insert(parent.Children.IndexOf(buttons[i]) + 1, lists[i]);
+                if (lists[i].IsVisible != open)
+                {
+                    lists[i].IsVisible = open;
+                    buttons[i].Text = open ? "    Collapse" : "    Expand";
+                    if (open)
+                        lists[i].ItemTapped += taps[i];
+                }
+            }
+        }
+
+        // The list placed right under a section button, if any.
+        static RadListView ShownList(Button button)
+        {
+            Layout<View> parent = button.Parent as Layout<View>;
+            if (parent == null)
+                return null;
+            int index = parent.Children.IndexOf(button);
+            return index + 1 < parent.Children.Count ? parent.Children[index + 1] as RadListView : null;
+        }
+
+        /// <summary>
+        /// View 0 is the enquiry list, view 2 the enquiry detail; the other one is hidden.
+        /// </summary>
+        static void ShowView(SalesEnquiry page, int view)
+        {
+            page.EnquiryListPanel.IsVisible = view == 0;
+            page.EnquiryDetailPanel.IsVisible = view == 2;
+        }
+
+        /// <summary>
+        /// Takes the enquiry chosen in the enquiry list (the list shown under its button, which a
+        /// later SwitchView may have replaced in enquiryListView), keeps its ids at once and fills
+        /// the header fields when its details arrive. A reply for an enquiry no longer chosen is
+        /// dropped.
+        /// </summary>
+        void getEnquiryDetails()
+        {
+            SaleHeader chosen = (ShownList(EnquiryListBtn)?.SelectedItem ?? enquiryListView?.SelectedItem) as SaleHeader;
+            if (chosen == null || chosen.SaleHeaderId == null || chosen.SaleHeaderId <= 0)
+                return;
+            hfSaleHeader.Text = chosen.SaleHeaderId.ToString();
+            hfSalesLeadNo.Text = chosen.SlmLeadNo;
+            this.isNewEnquiry = false;
+            SYLEROApiService.GetSaleHeaderDetails(Convert.ToInt32(chosen.SaleHeaderId)).ContinueWith((t) =>
+            {
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    SaleHeader details = t.Result;
+                    if (details != null && details.SaleHeaderId == ConvertTo.Integer(hfSaleHeader))
+                        ShowHeader(details);
+                });
+            });
+        }
+
+        // Puts a header into the page's fields: each shown name with its hidden id.
+        void ShowHeader(SaleHeader header)
+        {
+            hfSaleHeader.Text = Convert.ToString(header.SaleHeaderId); hfSalesLeadNo.Text = header.SlmLeadNo;
+            CurrentCustomer.Text = header.EnqCustName; hfCustomer.Text = Convert.ToString(header.CustomerId);
+            CurrentCompAddressList.Text = header.CompBranch; hfCompAddressList.Text = Convert.ToString(header.ShipCompanyAddrId);
+            CurrentStatus.Text = header.EnquiryStatus; hfStatus.Text = Convert.ToString(header.EnquiryStatusId);
+            CurrentEnqSource.Text = header.EnquirySource; hfEnqSource.Text = Convert.ToString(header.SalesEnquirySourceId);
+            CurrentEnqType.Text = header.EnquiryType; hfEnqType.Text = Convert.ToString(header.SalesEnquiryTypeId);
+            CurrentReminder.Text = header.ReminderTime; hfReminder.Text = Convert.ToString(header.SalesReminderTimeId);
+            CurrentBuildingStatus.Text = header.BuildingStatus; hfBuildingStatus.Text = Convert.ToString(header.SalesBuildingStatusId);
+            CurrentFinalTape.Text = header.FinalTapeType; hfFinalTape.Text = Convert.ToString(header.SalesFinalTapeTypeId);
+            CurrentContactPerson.Text = header.ContactPersonName; CurrentContactMobile.Text = header.MobilePhone1;
+            CurrentContactEmail.Text = header.EmailAddress; CurrentContactRefferedBy.Text = header.ReferredBy;
+            CurrentFollowupStatus.Text = header.FollowupStatus; NextFollowupAgenda.Text = header.CurrentFollowupAgenda;
+            NextFollowupDt.Text = header.CurrentFollowupDt?.ToString(); FollowUpDescription.Text = header.Description;
+            Date.Date = header.EnquiryDate ?? DateTime.Today;
+            ViewPitureBtn.IsVisible = header.EnquiryStatusId == 61;
+            CompanyAddressList.IsEnabled = header.CustomerId != null && header.CustomerId != 0 && header.CustomerId != -1;
+        }
+
+        // The header as the page's fields hold it now.
+        SaleHeader CurrentHeader()
+        {
+            DateTime followupDt;
+            return new SaleHeader
+            {
+                SaleHeaderId = ConvertTo.Integer(hfSaleHeader), SlmLeadNo = hfSalesLeadNo.Text,
+                CustomerId = ConvertTo.Integer(hfCustomer), EnqCustName = CurrentCustomer.Text,
+                ShipCompanyAddrId = ConvertTo.Integer(hfCompAddressList), EnquiryStatusId = ConvertTo.Integer(hfStatus),
+                SalesEnquirySourceId = ConvertTo.Integer(hfEnqSource), SalesEnquiryTypeId = ConvertTo.Integer(hfEnqType),
+                SalesReminderTimeId = ConvertTo.Integer(hfReminder), SalesBuildingStatusId = ConvertTo.Integer(hfBuildingStatus),
+                SalesFinalTapeTypeId = ConvertTo.Integer(hfFinalTape),
+                ContactPersonName = CurrentContactPerson.Text, MobilePhone1 = CurrentContactMobile.Text,
+                EmailAddress = CurrentContactEmail.Text, ReferredBy = CurrentContactRefferedBy.Text,
+                FollowupStatus = CurrentFollowupStatus.Text, CurrentFollowupAgenda = NextFollowupAgenda.Text,
+                CurrentFollowupDt = DateTime.TryParse(NextFollowupDt.Text, out followupDt) ? followupDt : (DateTime?)null,
+                Description = FollowUpDescription.Text, EnquiryDate = Date.Date
+            };
+        }
+
+        System.Threading.Tasks.Task<string> saveSaleHeaderData()
+        {
+            return SYLEROApiService.SaveSaleHeader(CurrentHeader());
+        }
+
+        System.Threading.Tasks.Task<string> submitSaleHeaderData()
+        {
+            return SYLEROApiService.SubmitSaleHeader(CurrentHeader());
+        }
+
+        /// <summary>
+        /// Starts a new enquiry: every header field cleared, the header id "-1", the detail view
+        /// shown.
+        /// </summary>
+        void NextBtn_Clicked(object sender, EventArgs e)
+        {
+            ShowHeader(new SaleHeader { SaleHeaderId = -1, SlmLeadNo = "" });
+            CustAcoountNo.Text = "";
+            customerInfoDisplay.Children.Clear(); CustomerView.Children.Clear(); CompanyView.Children.Clear();
+            ShowView(this, 2);
+        }
+
+        #endregion
     }
 }
