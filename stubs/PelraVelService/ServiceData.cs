@@ -59,17 +59,11 @@ namespace PelraVelService
     }
 
     /// <summary>
-    /// A sales enquiry (sales header) owned by one salesperson; StatusId is a value of the
-    /// Sales/SalesStatus lookup.
+    /// The enquiry's site and contact fields, shared by the enquiry, its list row, its details and
+    /// the save request.
     /// </summary>
-    public class Enquiry
+    public class EnquiryFields
     {
-        public long SalesHeaderId { get; set; }
-        public long SalesPersonId { get; set; }
-        public string StatusId { get; set; }
-        public DateTime? InitiatedDateTime { get; set; }
-        public DateTime? Enquiryreceiveddt { get; set; }
-        public DateTime? Enquiryattendeddt { get; set; }
         public string AreaName { get; set; }
         public string SiteName { get; set; }
         public string EnquirySource { get; set; }
@@ -90,6 +84,29 @@ namespace PelraVelService
         public string SiteInChargeMobile { get; set; }
         public string SiteInChargeEmail { get; set; }
         public string SiteInChargeAddress { get; set; }
+
+        /// <summary>
+        /// Copies these fields (only these) to target.
+        /// </summary>
+        public void CopyFieldsTo(EnquiryFields target)
+        {
+            foreach (var property in typeof(EnquiryFields).GetProperties())
+                property.SetValue(target, property.GetValue(this));
+        }
+    }
+
+    /// <summary>
+    /// A sales enquiry (sales header) owned by one salesperson; StatusId is a value of the
+    /// Sales/SalesStatus lookup.
+    /// </summary>
+    public class Enquiry : EnquiryFields
+    {
+        public long SalesHeaderId { get; set; }
+        public long SalesPersonId { get; set; }
+        public string StatusId { get; set; }
+        public DateTime? InitiatedDateTime { get; set; }
+        public DateTime? Enquiryreceiveddt { get; set; }
+        public DateTime? Enquiryattendeddt { get; set; }
         public List<FollowUp> FollowUps { get; set; } = new List<FollowUp>();
 
         /// <summary>

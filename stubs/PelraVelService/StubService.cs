@@ -10,6 +10,7 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.Json;
+using System.Text.Json.Serialization;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -33,7 +34,7 @@ namespace PelraVelService
     /// <summary>
     /// One row of GetSalesEnquiryList, as the app's SalesHistoryLstDet.
     /// </summary>
-    public class SalesHistoryRow
+    public class SalesHistoryRow : EnquiryFields
     {
         public long? SalesPersonId { get; set; }
         public long SalesHeaderId { get; set; }
@@ -41,61 +42,24 @@ namespace PelraVelService
         public DateTime? LastFollowupDt { get; set; }
         public DateTime? NextFollowupDt { get; set; }
         public string CurrentFollowupStatus { get; set; }
-        public string AreaName { get; set; }
-        public string SiteName { get; set; }
-        public string Requirement { get; set; }
         public string status { get; set; }
-        public string EnquirySource { get; set; }
-        public string RefferedBy { get; set; }
-        public string BuildingStatus { get; set; }
-        public string ProjectWorth { get; set; }
-        public string Description { get; set; }
-        public string ArchitectName { get; set; }
-        public string ArchitectMobile { get; set; }
-        public string ArchitectEmail { get; set; }
-        public string ArchitectAddress { get; set; }
-        public string OwnerName { get; set; }
-        public string OwnerMobile { get; set; }
-        public string OwnerEmail { get; set; }
-        public string OwnerAddress { get; set; }
-        public string SiteInChargeName { get; set; }
-        public string SiteInChargeMobile { get; set; }
-        public string SiteInChargeEmail { get; set; }
-        public string SiteInChargeAddress { get; set; }
     }
 
     /// <summary>
     /// GetSalesEnquiryDetails, in SalesEnquiryViewModel's names; Status is the status TEXT (the
     /// app sets StatusDesc from it).
     /// </summary>
-    public class EnquiryDetails
+    public class EnquiryDetails : EnquiryFields
     {
         public long? SalesEnquiryId { get; set; }
         public DateTime? InitiatedDateTime { get; set; }
         public DateTime? Enquiryreceiveddt { get; set; }
         public DateTime? Enquiryattendeddt { get; set; }
         public DateTime? NextFollowDateTime { get; set; }
-        public string AreaName { get; set; }
-        public string SiteName { get; set; }
-        public string EnquirySource { get; set; }
-        public string RefferedBy { get; set; }
-        public string BuildingStatus { get; set; }
-        public string Requirement { get; set; }
-        public string ProjectWorth { get; set; }
-        public string Description { get; set; }
-        public string ArchitectName { get; set; }
-        public string ArchitectMobile { get; set; }
-        public string ArchitectEmail { get; set; }
-        public string ArchitectAddress { get; set; }
-        public string OwnerName { get; set; }
-        public string OwnerMobile { get; set; }
-        public string OwnerEmail { get; set; }
-        public string OwnerAddress { get; set; }
-        public string SiteInChargeName { get; set; }
-        public string SiteInChargeMobile { get; set; }
-        public string SiteInChargeEmail { get; set; }
-        public string SiteInChargeAddress { get; set; }
+        // Written after the shared fields, as the reply always had them.
+        [JsonPropertyOrder(1)]
         public string Status { get; set; }
+        [JsonPropertyOrder(1)]
         public long CreatedBy { get; set; }
     }
 
@@ -297,7 +261,7 @@ namespace PelraVelService
         {
             var last = e.LastFollowUp();
             var person = data.FindEmployee(e.SalesPersonId);
-            return new SalesHistoryRow
+            var row = new SalesHistoryRow
             {
                 SalesPersonId = e.SalesPersonId,
                 SalesHeaderId = e.SalesHeaderId,
@@ -305,63 +269,27 @@ namespace PelraVelService
                 LastFollowupDt = last == null ? null : last.PastFollowupDt,
                 NextFollowupDt = last == null ? null : last.NextFollowupDt,
                 CurrentFollowupStatus = last == null ? null : last.CurrentFollowupStatus,
-                AreaName = e.AreaName,
-                SiteName = e.SiteName,
-                Requirement = e.Requirement,
-                status = data.StatusText(e.StatusId),
-                EnquirySource = e.EnquirySource,
-                RefferedBy = e.RefferedBy,
-                BuildingStatus = e.BuildingStatus,
-                ProjectWorth = e.ProjectWorth,
-                Description = e.Description,
-                ArchitectName = e.ArchitectName,
-                ArchitectMobile = e.ArchitectMobile,
-                ArchitectEmail = e.ArchitectEmail,
-                ArchitectAddress = e.ArchitectAddress,
-                OwnerName = e.OwnerName,
-                OwnerMobile = e.OwnerMobile,
-                OwnerEmail = e.OwnerEmail,
-                OwnerAddress = e.OwnerAddress,
-                SiteInChargeName = e.SiteInChargeName,
-                SiteInChargeMobile = e.SiteInChargeMobile,
-                SiteInChargeEmail = e.SiteInChargeEmail,
-                SiteInChargeAddress = e.SiteInChargeAddress
+                status = data.StatusText(e.StatusId)
             };
+            e.CopyFieldsTo(row);
+            return row;
         }
 
         static EnquiryDetails ToDetails(ServiceData data, Enquiry e)
         {
             var last = e.LastFollowUp();
-            return new EnquiryDetails
+            var details = new EnquiryDetails
             {
                 SalesEnquiryId = e.SalesHeaderId,
                 InitiatedDateTime = e.InitiatedDateTime,
                 Enquiryreceiveddt = e.Enquiryreceiveddt,
                 Enquiryattendeddt = e.Enquiryattendeddt,
                 NextFollowDateTime = last == null ? null : last.NextFollowupDt,
-                AreaName = e.AreaName,
-                SiteName = e.SiteName,
-                EnquirySource = e.EnquirySource,
-                RefferedBy = e.RefferedBy,
-                BuildingStatus = e.BuildingStatus,
-                Requirement = e.Requirement,
-                ProjectWorth = e.ProjectWorth,
-                Description = e.Description,
-                ArchitectName = e.ArchitectName,
-                ArchitectMobile = e.ArchitectMobile,
-                ArchitectEmail = e.ArchitectEmail,
-                ArchitectAddress = e.ArchitectAddress,
-                OwnerName = e.OwnerName,
-                OwnerMobile = e.OwnerMobile,
-                OwnerEmail = e.OwnerEmail,
-                OwnerAddress = e.OwnerAddress,
-                SiteInChargeName = e.SiteInChargeName,
-                SiteInChargeMobile = e.SiteInChargeMobile,
-                SiteInChargeEmail = e.SiteInChargeEmail,
-                SiteInChargeAddress = e.SiteInChargeAddress,
                 Status = data.StatusText(e.StatusId),
                 CreatedBy = e.SalesPersonId
             };
+            e.CopyFieldsTo(details);
+            return details;
         }
 
         /// <summary>
@@ -399,26 +327,7 @@ namespace PelraVelService
             enquiry.InitiatedDateTime = m.InitiatedDateTime;
             enquiry.Enquiryreceiveddt = m.Enquiryreceiveddt;
             enquiry.Enquiryattendeddt = m.Enquiryattendeddt;
-            enquiry.AreaName = m.AreaName;
-            enquiry.SiteName = m.SiteName;
-            enquiry.EnquirySource = m.EnquirySource;
-            enquiry.RefferedBy = m.RefferedBy;
-            enquiry.BuildingStatus = m.BuildingStatus;
-            enquiry.Requirement = m.Requirement;
-            enquiry.ProjectWorth = m.ProjectWorth;
-            enquiry.Description = m.Description;
-            enquiry.ArchitectName = m.ArchitectName;
-            enquiry.ArchitectMobile = m.ArchitectMobile;
-            enquiry.ArchitectEmail = m.ArchitectEmail;
-            enquiry.ArchitectAddress = m.ArchitectAddress;
-            enquiry.OwnerName = m.OwnerName;
-            enquiry.OwnerMobile = m.OwnerMobile;
-            enquiry.OwnerEmail = m.OwnerEmail;
-            enquiry.OwnerAddress = m.OwnerAddress;
-            enquiry.SiteInChargeName = m.SiteInChargeName;
-            enquiry.SiteInChargeMobile = m.SiteInChargeMobile;
-            enquiry.SiteInChargeEmail = m.SiteInChargeEmail;
-            enquiry.SiteInChargeAddress = m.SiteInChargeAddress;
+            m.CopyFieldsTo(enquiry);
 
             long nextFollowUpId = data.Enquiries.SelectMany(e => e.FollowUps).Select(f => f.FollowUpId).DefaultIfEmpty(0).Max() + 1;
             enquiry.FollowUps.Add(new FollowUp

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xunit;
 
@@ -12,7 +11,7 @@ namespace PelraVel.Tests
         const string Listing = "https://play.google.com/store/apps/details?id=com.sylero.pelravel";
 
         [Fact]
-        public async Task J1_FirstStartShowsLoginAndSeedsKeys_SavedLoginShowsMainPageAfterRestart()
+        public void J1_FirstStartShowsLoginAndSeedsKeys_SavedLoginShowsMainPageAfterRestart()
         {
             using var app = new AppHarness();
             var screen = app.WaitFor("button: Login");
@@ -21,7 +20,7 @@ namespace PelraVel.Tests
             var keys = app.OnMain(() => string.Join(",", Application.Current.Properties.Keys.OrderBy(k => k)));
             Assert.Equal("AccessType,AppUserId,AppUserMobile,AppUserName,Department,Designation,DisplayName,IsAppUserLoggedIn", keys);
 
-            await app.OnMain(() => { Application.Current.Properties["IsAppUserLoggedIn"] = "true"; return Application.Current.SavePropertiesAsync(); });
+            app.Login("ravi", "Ravi@123");
             app.Restart();
             screen = app.WaitFor("== Menu ==");
             Assert.DoesNotContain("button: Login", screen);

@@ -19,16 +19,23 @@ namespace PelraVel.Helper
 
         public ServiceHelper()
         {
-            string baseUrl = Environment.GetEnvironmentVariable("PELRAVEL_SERVICE_URL");
-            if (string.IsNullOrWhiteSpace(baseUrl))
+            _client = new HttpClient { BaseAddress = new Uri(BaseAddress), Timeout = TimeSpan.FromSeconds(30) };
+        }
+
+        /// <summary>
+        /// The service's base address as the setting gives it now, ending in "/".
+        /// </summary>
+        public static string BaseAddress
+        {
+            get
             {
-                baseUrl = DefaultServiceUrl;
+                string baseUrl = Environment.GetEnvironmentVariable("PELRAVEL_SERVICE_URL");
+                if (string.IsNullOrWhiteSpace(baseUrl))
+                {
+                    baseUrl = DefaultServiceUrl;
+                }
+                return baseUrl.EndsWith("/") ? baseUrl : baseUrl + "/";
             }
-            if (!baseUrl.EndsWith("/"))
-            {
-                baseUrl += "/";
-            }
-            _client = new HttpClient { BaseAddress = new Uri(baseUrl), Timeout = TimeSpan.FromSeconds(30) };
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using PelraVel.Helper;
 using PelraVel.Models;
 
 namespace PelraVel.Services
@@ -20,10 +21,7 @@ namespace PelraVel.Services
         // Read at every call, so a changed setting takes effect at once.
         static string Url(string path)
         {
-            string url = Environment.GetEnvironmentVariable("PELRAVEL_SERVICE_URL");
-            if (string.IsNullOrWhiteSpace(url))
-                url = "http://127.0.0.1:5080/";
-            return (url.EndsWith("/") ? url : url + "/") + BoxPath + path;
+            return ServiceHelper.BaseAddress + BoxPath + path;
         }
 
         static async Task<string> GetText(string path)
