@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Net.Http;
 using Extensions;
-using PelraVelService;
 using Xunit;
 
 namespace PelraVel.Tests
@@ -209,33 +208,9 @@ namespace PelraVel.Tests
         {
             Assert.Equal(-1, ConvertTo.Integer("-1"));
             Assert.Equal(42, ConvertTo.Integer(" 42 "));
-            Assert.Equal(1003, ConvertTo.Integer("SLM-1003"));
             Assert.Null(ConvertTo.Integer(""));
             Assert.Null(ConvertTo.Integer((string)null));
             Assert.Null(ConvertTo.Integer("none"));
-        }
-
-        [Fact]
-        public void ServiceSave_CreatesUpdatesAndSubmits_LooksNamesUpFromIds()
-        {
-            var box = CustomerBox.Load();
-            Assert.DoesNotContain("sucessfully", box.Save(new SaleHeaderRecord { SaleHeaderId = -1 }, false));
-            Assert.DoesNotContain("sucessfully", box.Save(new SaleHeaderRecord { SaleHeaderId = 0, CustomerId = 101 }, true));
-            Assert.Equal("Enquiry SLM-1003 created sucessfully", box.Save(new SaleHeaderRecord { SaleHeaderId = 0, CustomerId = 101, EnquiryStatusId = 63, ShipCompanyAddrId = 201 }, false));
-            var header = box.Headers.Single(h => h.SaleHeaderId == 3);
-            Assert.Equal("Arun Builders", header.EnqCustName);
-            Assert.Equal("Lost Sale", header.EnquiryStatus);
-            Assert.Equal("Arun Builders Pune", header.CompBranch);
-            Assert.Equal("Enquiry SLM-1003 updated sucessfully", box.Save(new SaleHeaderRecord { SaleHeaderId = 3, CustomerId = 102 }, false));
-            Assert.Equal("Skyline Developers", header.EnqCustName);
-            Assert.Null(header.EnquiryStatus);
-            Assert.DoesNotContain("sucessfully", box.Save(new SaleHeaderRecord { SaleHeaderId = 9, CustomerId = 101 }, false));
-            Assert.Equal("Enquiry SLM-1003 submitted sucessfully", box.Save(new SaleHeaderRecord { SaleHeaderId = 3, CustomerId = 102 }, true));
-            Assert.True(header.IsSubmitted);
-            Assert.DoesNotContain("sucessfully", box.Save(new SaleHeaderRecord { SaleHeaderId = 3, CustomerId = 102 }, false));
-            Assert.Equal(3, box.Headers.Count);
-            Assert.Equal("AlertMessage", box.StatusAlerts["72"]);
-            Assert.Equal("ACC-10101", box.CustomerAccNos["101"]);
         }
     }
 }

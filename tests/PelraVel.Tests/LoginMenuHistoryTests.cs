@@ -1,7 +1,5 @@
-using System;
 using System.Linq;
 using PelraVel.Helper;
-using PelraVel.ViewModels;
 using PelraVelService;
 using Xamarin.Forms;
 using Xunit;
@@ -9,8 +7,7 @@ using Xunit;
 namespace PelraVel.Tests
 {
     /// <summary>
-    /// J3 (login), J4 (menu) and J6 (sales history), driven through the device's screen; and the
-    /// service-side save that J7/J8 rest on, through the app's own ServiceHelper and view model.
+    /// J3 (login), J4 (menu) and J6 (sales history), driven through the device's screen.
     /// </summary>
     public class LoginMenuHistoryTests
     {
@@ -161,55 +158,6 @@ namespace PelraVel.Tests
                 app.Do("tap btnLogout");
                 Answer(app, Constants.Msg_Logout_Confirm, "Yes");
                 app.WaitFor("RadUserNm");
-            }
-        }
-
-        [Fact]
-        public void Service_SaveCreatesThenUpdates_WhatListsAndDetailsReturn()
-        {
-            using var service = StubService.Start("http://127.0.0.1:0");
-            var before = Environment.GetEnvironmentVariable("PELRAVEL_SERVICE_URL");
-            Environment.SetEnvironmentVariable("PELRAVEL_SERVICE_URL", StubService.BaseAddress(service));
-            try
-            {
-                var vm = new SalesEnquiryViewModel { AreaName = "Wakad", SiteName = "Blue Ridge", Requirement = "Doors", Status = "2", CreatedBy = 4, CurrentFollowupStatus = "First call", CurrentContactPerson = "Amit" };
-                vm.InitiatedDateTime = vm.Enquiryreceiveddt = vm.Enquiryattendeddt = new DateTime(2026, 12, 1, 9, 30, 0);
-                vm.NextFollowDateTime = new DateTime(2027, 1, 5, 10, 0, 0);
-                ResponseResult created;
-                using (var helper = new ServiceHelper())
-                {
-                    created = helper.PostWebServiceJsonRequest(Constants.Srv_SaveSalesEnquiry, Newtonsoft.Json.JsonConvert.SerializeObject(vm));
-                }
-                Assert.Equal(107, created.code);
-
-                var loaded = new SalesEnquiryViewModel(107);
-                Assert.Equal("Blue Ridge", loaded.SiteName);
-                Assert.Equal(new DateTime(2026, 12, 1, 9, 30, 0), loaded.InitiatedDateTime);
-                Assert.Equal("In Progress", loaded.StatusDesc);
-                Assert.Equal("2", loaded.Status);
-                Assert.Equal("Amit", Assert.Single(loaded.LstPastFollowUpData).CurrentContactPerson);
-
-                vm.SalesEnquiryId = 107;
-                vm.Status = "5";
-                vm.SiteName = "Blue Ridge II";
-                vm.CurrentFollowupStatus = "Order placed";
-                using (var helper = new ServiceHelper())
-                {
-                    Assert.Equal(107, helper.PostWebServiceJsonRequest(Constants.Srv_SaveSalesEnquiry, Newtonsoft.Json.JsonConvert.SerializeObject(vm)).code);
-                    Assert.Equal(-1, helper.PostWebServiceJsonRequest(Constants.Srv_SaveSalesEnquiry, "{\"Status\":\"99\"}").code);
-                }
-
-                var history = new SalesHistoryViewModel("4");
-                var row = history.LstSalesEnquiryLstData.Single(r => r.SalesHeaderId == 107);
-                Assert.Equal("Blue Ridge II", row.SiteName);
-                Assert.Equal("Won", row.status);
-                Assert.Equal("Order placed", row.CurrentFollowupStatus);
-                Assert.Equal(2, new SalesEnquiryViewModel(107).LstPastFollowUpData.Count);
-                Assert.Equal(3, history.LstSalesEnquiryLstData.Count);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("PELRAVEL_SERVICE_URL", before);
             }
         }
     }

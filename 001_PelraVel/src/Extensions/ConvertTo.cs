@@ -1,11 +1,9 @@
-using System.Text.RegularExpressions;
 using Xamarin.Forms;
 
 namespace Extensions
 {
     /// <summary>
-    /// Reads the number held in a text: the whole text when it is one (sign included), else its
-    /// first run of digits; null when the text holds none.
+    /// Reads the number a text holds (sign included); null when the text is empty or not a number.
     /// </summary>
     public static class ConvertTo
     {
@@ -15,9 +13,6 @@ namespace Extensions
                 return null;
             int value;
             if (int.TryParse(text.Trim(), out value))
-                return value;
-            Match m = Regex.Match(text, @"\d+");
-            if (m.Success && int.TryParse(m.Value, out value))
                 return value;
             return null;
         }
