@@ -124,9 +124,9 @@ namespace PelraVel.Droid
                     return current < latest;
                 }
 
-                // Fallback for non-numeric version names is an ordinal-style string compare, so
-                // "1.10" sorts before "1.9".
-                return String.Compare(curVersion, newVersion) < 0;
+                // A version text that is not a number (such as "Varies with device") tells of no
+                // newer version.
+                return false;
 
             }
 
@@ -135,9 +135,8 @@ namespace PelraVel.Droid
                 Toast.MakeText(this, "Trouble validating app version for Update.. Check your internet connection", ToastLength.Long).Show();
 
                 // Any failure, including no network, a changed page layout or fewer than eight
-                // matching spans, counts as needing an update, so the blocking dialog still
-                // appears.
-                return true;
+                // matching spans, shows only the toast: the app stays usable.
+                return false;
             }
         }
 

@@ -46,14 +46,20 @@ namespace PelraVel.Tests
         }
 
         [Fact]
-        public void J2_UnreachableStoreShowsToastAndDialog_NoEndsTheProcess()
+        public void J2_UnreachableStoreOnlyToasts_NonNumericStoreVersionAsksNothing()
         {
-            using var app = new AppHarness(storeUrl: "http://127.0.0.1:1/store/apps/details?id=");
-            var screen = app.WaitFor("[dialog] New Update");
-            Assert.Contains("[toast] Trouble validating app version for Update.. Check your internet connection", screen);
-            screen = app.Do("answer No");
-            Assert.True(app.Ended);
-            Assert.Contains("[process ended]", screen);
+            using (var app = new AppHarness(storeUrl: "http://127.0.0.1:1/store/apps/details?id="))
+            {
+                var screen = app.WaitFor("[toast] Trouble validating app version for Update.. Check your internet connection");
+                Assert.DoesNotContain("[dialog]", screen);
+                Assert.False(app.Ended);
+            }
+            using (var app = new AppHarness(before: h => h.Data.StoreVersion = "Varies with device"))
+            {
+                var screen = app.WaitFor(s => Acr.UserDialogs.PageDialogs.LoadingTitle == null);
+                Assert.DoesNotContain("[dialog]", screen);
+                Assert.DoesNotContain("[toast]", screen);
+            }
         }
 
         [Fact]
