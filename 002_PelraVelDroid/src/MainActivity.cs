@@ -41,6 +41,8 @@ namespace PelraVel.Droid
             base.OnCreate(savedInstanceState);
             global::Xamarin.Forms.Forms.Init(this, savedInstanceState);
             LoadApplication(new App());
+            // MainPage asks for this on exit, as Xamarin.Forms cannot end an Android app itself.
+            Xamarin.Forms.MessagingCenter.Subscribe<Xamarin.Forms.Application>(this, "CloseApplication", app => Process.KillProcess(Process.MyPid()));
 
 
             CheckUpdate();

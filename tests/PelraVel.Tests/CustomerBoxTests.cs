@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Net.Http;
+using System.Threading;
 using Extensions;
 using Xunit;
 
@@ -69,6 +70,10 @@ namespace PelraVel.Tests
         public void J9_SectionsFillAndOpenOneAtATime_PicksFillTheBox()
         {
             using var app = OpenBox();
+            // Once another list has been switched to (SwitchView's reply is in), each section
+            // still opens at one tap.
+            app.Do("tap ContactListBtn");
+            Thread.Sleep(1000);
             string s = app.Do("tap EnquirySourceBtn");
             Assert.Contains("Trade Show", s);
             Assert.Contains("Collapse", Line(s, "button EnquirySourceBtn:"));
@@ -118,8 +123,14 @@ namespace PelraVel.Tests
         public void J10_TappingAnEnquiryFillsTheHeader_AContactFillsTheContactFields()
         {
             using var app = OpenBox();
+            // An attachment row shows its id, once.
+            app.Do("tap AttachmentsListBtn");
+            app.Do("row attachmentsListView site-photo-1.jpg");
+            string s = Answer(app, "ViewCell SelectedIndex: 501", "OK");
+            Assert.DoesNotContain("[dialog]", s);
+
             app.Do("tap ContactListBtn");
-            string s = app.Do("row contactsListView Leela Deshmukh");
+            s = app.Do("row contactsListView Leela Deshmukh");
             Assert.Contains("Leela Deshmukh", Line(s, "entry CurrentContactPerson:"));
             Assert.Contains("9822033333", Line(s, "entry CurrentContactMobile:"));
             Assert.Contains("leela@greenacres.example", Line(s, "entry CurrentContactEmail:"));

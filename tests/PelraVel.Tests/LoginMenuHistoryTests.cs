@@ -26,7 +26,8 @@ namespace PelraVel.Tests
         [Fact]
         public void J3_Login_EmptyWrongAndRightPairs()
         {
-            using var app = new AppHarness();
+            // A '#' in the password reaches the service as part of the password.
+            using var app = new AppHarness(before: h => h.Data.Employees.Find(e => e.UserName == "priya").Password = "Priya#123");
             app.WaitFor("RadUserNm");
 
             app.Do("tap Login");
@@ -43,7 +44,7 @@ namespace PelraVel.Tests
             Assert.Equal("false", Prop(app, Constants.App_Prop_IsUserLoggedIn));
 
             // The right pair after a wrong one: main page, no alert, the settings saved.
-            app.Login("priya", "Priya@123");
+            app.Login("priya", "Priya#123");
             var screen = app.WaitFor("== Sales Enquiry History ==");
             Assert.DoesNotContain("Invalid Credentials", screen);
             Assert.DoesNotContain("[dialog]", screen);

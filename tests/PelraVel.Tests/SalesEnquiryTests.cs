@@ -106,12 +106,24 @@ namespace PelraVel.Tests
             Assert.Contains("entry RadAreaNm: \"\"", screen);
             Assert.Contains("picker pkStatus: (placeholder: Status)", screen);
             Alert(app, "tap Save", "Area Name Cannot be Empty");
+
+            // a save the service refuses (code -1) alerts the service's message; the form stays
+            app.Do("type RadAreaNm Baner");
+            app.Do("type RadSiteNm Maple Court");
+            app.Do("type RadRequirement Doors");
+            app.Do("pick pkStatus Open");
+            app.Do("slide SalesSlideView 2");
+            app.Do("type RadCurrentFollowupStatus Second call");
+            lock (app.Data)
+                app.Data.Employees.RemoveAll(e => e.UserName == "ravi");
+            Alert(app, "tap Save", "Unknown user 3");
+            Assert.Contains("editor RadCurrentFollowupStatus: \"Second call\"", app.Screen);
         }
 
         [Fact]
         public void J8_OpenFromHistory_ShowsDetailsAndFollowUps_SaveUpdates()
         {
-            using var app = new AppHarness();
+            using var app = new AppHarness(before: h => h.Data.FindEnquiry(102).InitiatedDateTime = null);
             app.Login("ravi", "Ravi@123");
             app.Do("tap History");
             app.WaitFor(s => s.Contains("== Sales Enquiry History ==") && s.Contains("Green Valley Residency"));
@@ -147,6 +159,14 @@ namespace PelraVel.Tests
             app.Do("slide SalesSlideView 0");
             screen = app.Do("tap New");
             Assert.Contains("entry RadAreaNm: \"\"", screen);
+
+            // an enquiry with no initiated date still shows its details, dated today
+            app.Do("tap History");
+            app.WaitFor(s => s.Contains("== Sales Enquiry History ==") && s.Contains("Tech Park Tower B"));
+            app.Do("row LstSalesHistory Tech Park Tower B");
+            screen = app.WaitFor("== Sales Enquiry ==");
+            Assert.Contains("entry RadAreaNm: \"Hinjewadi\"", screen);
+            Assert.Contains("date dtInitiatedDate: " + DateTime.Now.ToString("dd-MMM-yyyy"), screen);
         }
     }
 }

@@ -63,7 +63,7 @@ namespace PelraVel.Tests
         }
 
         [Fact]
-        public void J5_BackOnMainPageAsksToExit_CancelStays_YesSavesSettings()
+        public void J5_BackOnMainPageAsksToExit_CancelStays_YesSavesSettingsAndEnds()
         {
             using var app = new AppHarness();
             app.Login("ravi", "Ravi@123");
@@ -77,6 +77,7 @@ namespace PelraVel.Tests
             app.Do("back");
             app.Do("answer Yes");
             app.WaitFor(s => File.ReadAllText(Path.Combine(app.DataDir, "PropertyStore.json")).Contains("Unsaved change"));
+            Assert.Contains("[process ended]", app.WaitFor(s => app.Ended));
         }
     }
 }

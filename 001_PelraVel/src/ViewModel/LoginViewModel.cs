@@ -81,11 +81,11 @@ namespace PelraVel.ViewModel
 
                         using (UserDialogs.Instance.Loading("Loading...", null, null, true, Acr.UserDialogs.MaskType.None))
                         {
-                            Device.BeginInvokeOnMainThread(async () =>
+                            await Device.InvokeOnMainThreadAsync(async () =>
                             {
                                 using (ServiceHelper objSerHpr = new ServiceHelper())
                                 {
-                                    var objselected = objSerHpr.GetWebServiceJsonResponse(Constants.Srv_GetUserDetails + Uname + "/" + Password);
+                                    var objselected = objSerHpr.GetWebServiceJsonResponse(Constants.Srv_GetUserDetails + Uri.EscapeDataString(Uname) + "/" + Uri.EscapeDataString(Password));
                                     if (!string.IsNullOrWhiteSpace(objselected))
                                     {
                                         var result = JsonConvert.DeserializeObject<SyleroEmployees>(objselected);

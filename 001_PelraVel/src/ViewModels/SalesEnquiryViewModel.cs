@@ -12,7 +12,7 @@ using System.Runtime.Serialization;
 
 namespace PelraVel.ViewModels
 {
-    public class SalesEnquiryViewModel
+    public class SalesEnquiryViewModel : INotifyPropertyChanged
     {
         #region Local_Variables
 
@@ -278,17 +278,17 @@ namespace PelraVel.ViewModels
 
                         this.SalesEnquiryId = GetSelEnq.SalesEnquiryId;
                         this.InitiatedDateTime = GetSelEnq.InitiatedDateTime;
-                        this.InitiatedDate = this.InitiatedDateTime.Value.Date;
-                        this.InitiatedTime = this.InitiatedDateTime.Value.TimeOfDay;
+                        this.InitiatedDate = this.InitiatedDateTime?.Date ?? this.InitiatedDate;
+                        this.InitiatedTime = this.InitiatedDateTime?.TimeOfDay ?? this.InitiatedTime;
                         this.AreaName = GetSelEnq.AreaName;
                         this.SiteName = GetSelEnq.SiteName;
                         this.EnquirySource = GetSelEnq.EnquirySource;
                         this.Enquiryreceiveddt = GetSelEnq.Enquiryreceiveddt;
-                        this.EnqRecDate = this.Enquiryreceiveddt.Value.Date;
-                        this.EnqRecTime = this.Enquiryreceiveddt.Value.TimeOfDay;
+                        this.EnqRecDate = this.Enquiryreceiveddt?.Date ?? this.EnqRecDate;
+                        this.EnqRecTime = this.Enquiryreceiveddt?.TimeOfDay ?? this.EnqRecTime;
                         this.Enquiryattendeddt = GetSelEnq.Enquiryattendeddt;
-                        this.EnqAttDate = this.Enquiryattendeddt.Value.Date;
-                        this.EnqAttTime = this.Enquiryattendeddt.Value.TimeOfDay;
+                        this.EnqAttDate = this.Enquiryattendeddt?.Date ?? this.EnqAttDate;
+                        this.EnqAttTime = this.Enquiryattendeddt?.TimeOfDay ?? this.EnqAttTime;
                         this.RefferedBy = GetSelEnq.RefferedBy;
                         this.BuildingStatus = GetSelEnq.BuildingStatus;
                         this.Requirement = GetSelEnq.Requirement;
@@ -312,8 +312,10 @@ namespace PelraVel.ViewModels
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                AlertConfig.SetMessage(ex.Message);
+                UserDialogs.Instance.Alert(AlertConfig);
             }
         }
 
@@ -378,7 +380,7 @@ namespace PelraVel.ViewModels
                     {
                         //adding start time taken from date picker and time picker
 
-                        Device.BeginInvokeOnMainThread(async () =>
+                        await Device.InvokeOnMainThreadAsync(async () =>
                         {
                             JsonSerializerSettings settings = new JsonSerializerSettings
                             {
@@ -403,12 +405,12 @@ namespace PelraVel.ViewModels
                                 if (result.code != 0 && result.code != -1)
                                 {                               
                                     await UserDialogs.Instance.AlertAsync(new AlertConfig { Message = Constants.Msg_Saved_Success, OkText = Constants.Msg_Options_Ok, Title = Constants.Msg_Heading_Alert });
-                                    ResetSalesEnquiry?.Invoke();
-                                    NavigateToHistory?.Invoke();
                                 }
                                 else if (result.code == -1)
                                 {
                                     var msg = result.msg;
+                                    AlertConfig.SetMessage(msg);
+                                    await UserDialogs.Instance.AlertAsync(AlertConfig);
                                 }
 
 
@@ -432,7 +434,7 @@ namespace PelraVel.ViewModels
                     {
                         AlertConfig.SetMessage("Requirement Cannot be Empty");
                     }
-                    else if (string.IsNullOrEmpty(Status))
+                    else if (string.IsNullOrEmpty(Status) || Status == "-1")
                     {
                         AlertConfig.SetMessage("Status Cannot be Empty");
                     }
@@ -444,8 +446,10 @@ namespace PelraVel.ViewModels
                     UserDialogs.Instance.Alert(AlertConfig);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                AlertConfig.SetMessage(ex.Message);
+                UserDialogs.Instance.Alert(AlertConfig);
             }
             return result;
          

@@ -44,6 +44,8 @@ namespace PelraVel.Views
                         // Properties are saved before the window closes so settings persist.
                         await Application.Current.SavePropertiesAsync();
                         System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
+                        // A phone has no main window to close: the Android head ends the app.
+                        MessagingCenter.Send(Application.Current, "CloseApplication");
                     }
 
                 }));

@@ -21,6 +21,7 @@ namespace PelraVel.Views
         RadListView customerListView, statusListView, enquirySourceListView, enquiryTypeListView, reminderListView, buildingStatusListView, finalTapeListView, enquiryListView, contactsListView, followUpsListView, attachmentsListView;
         RadListView companyAddrListView;
         bool isNewEnquiry = false;
+        int enquiryDetailsRequest;
 
         /// <summary>
         /// Fetches every lookup list in one service call and builds one RadListView per section.
@@ -422,14 +423,14 @@ namespace PelraVel.Views
 
                             StackLayout sltFileDetail = new StackLayout { Orientation = StackOrientation.Horizontal, Padding = 2 };
                             sltFileDetail.Children.Add(imgFileCat);
-                            sltFileDetail.Children.Add(lFileName);
+                            sltFileDetail.Children.Add(sltFileDetails);
 
                             return new ListViewTemplateCell
                             {
                                 View = new StackLayout
                                 {
                                     BackgroundColor = (Color)Application.Current.Resources["listarea_color"],
-                                    Children = { lAttachmentId, sltImage, sltFileDetail, imgFileCat, sltFileDetails },
+                                    Children = { sltImage, sltFileDetail },
                                     Margin = new Thickness(10, 5, 10, 5),
                                     Padding = new Thickness(10, 5, 10, 5)
                                 }
@@ -509,7 +510,7 @@ namespace PelraVel.Views
                             DetailRow("Contact Reffered By: ", "CurrentContactRefferedBy"),
                             DetailRow("Past Follow Up Date: ", "PastFollowupDt", "{0: d-MMM-yy (ddd) h:mm tt}"),
                             DetailRow("Past Follow Up Status: ", "CurrentFollowupStatus"),
-                            DetailRow("Next Follow Up Status: ", "NextFollowupDt", "{0: d-MMM-yy (ddd) h:mm tt}"),
+                            DetailRow("Next Follow Up Date: ", "NextFollowupDt", "{0: d-MMM-yy (ddd) h:mm tt}"),
                             DetailRow("Next Follow Up Agenda: ", "NextFollowupAgenda"),
                             DetailRow("Follow Up Comments: ", "FollowUpDescription"),
                             DetailRow("Building Status: ", "BuildingStatus"),
@@ -532,8 +533,8 @@ namespace PelraVel.Views
                     {
                         StackLayout st1 = temp.View as StackLayout;
                         // Reads the id through fixed child positions. The outer first child must
-                        // be a StackLayout whose first child is the id label. The attachment
-                        // template in SwitchView builds its cells in that shape.
+                        // be a StackLayout whose first child is the id label. Both attachment
+                        // templates (GetCustomers and SwitchView) build their cells in that shape.
                         int? selValue = ConvertTo.Integer((st1.Children[0] as StackLayout).Children[0] as Label);
                         DisplayAlert("ViewCell SelectedIndex", Convert.ToString(selValue), "", "OK");
                     }
@@ -624,7 +625,9 @@ namespace PelraVel.Views
                 {
                     customerListView.IsVisible = true;
                     CustomerBtn.Text = "    Collapse";
-                    // The handler is attached every time the list is opened, not once.
+                    // The handler is detached first, so it is attached once however often the
+                    // list is opened.
+                    customerListView.ItemTapped -= Customerlist_ItemSelected;
                     customerListView.ItemTapped += Customerlist_ItemSelected;
                 }
                 // The index passed to ShowHideSections matches the ViewCode numbers used by
@@ -720,6 +723,7 @@ namespace PelraVel.Views
                 {
                     companyAddrListView.IsVisible = true;
                     CompanyAddrBtn.Text = "    Collapse";
+                    companyAddrListView.ItemTapped -= CompanyAddressList_ItemSelected;
                     companyAddrListView.ItemTapped += CompanyAddressList_ItemSelected;
                 }
                 ShowHideSections(1);
@@ -774,6 +778,7 @@ namespace PelraVel.Views
                 {
                     statusListView.IsVisible = true;
                     StatusBtn.Text = "    Collapse";
+                    statusListView.ItemTapped -= Statuslist_ItemSelected;
                     statusListView.ItemTapped += Statuslist_ItemSelected;
                 }
                 ShowHideSections(2);
@@ -871,6 +876,7 @@ namespace PelraVel.Views
                 {
                     enquirySourceListView.IsVisible = true;
                     EnquirySourceBtn.Text = "    Collapse";
+                    enquirySourceListView.ItemTapped -= EnqSourcelist_ItemSelected;
                     enquirySourceListView.ItemTapped += EnqSourcelist_ItemSelected;
                 }
                 ShowHideSections(3);
@@ -916,6 +922,7 @@ namespace PelraVel.Views
                 {
                     enquiryTypeListView.IsVisible = true;
                     EnquiryTypeBtn.Text = "    Collapse";
+                    enquiryTypeListView.ItemTapped -= EnqTypelist_ItemSelected;
                     enquiryTypeListView.ItemTapped += EnqTypelist_ItemSelected;
                 }
                 ShowHideSections(4);
@@ -961,6 +968,7 @@ namespace PelraVel.Views
                 {
                     reminderListView.IsVisible = true;
                     ReminderBtn.Text = "    Collapse";
+                    reminderListView.ItemTapped -= Reminderlist_ItemSelected;
                     reminderListView.ItemTapped += Reminderlist_ItemSelected;
                 }
                 ShowHideSections(5);
@@ -1006,6 +1014,7 @@ namespace PelraVel.Views
                 {
                     buildingStatusListView.IsVisible = true;
                     BuildingStatusBtn.Text = "    Collapse";
+                    buildingStatusListView.ItemTapped -= BuildingStatuslist_ItemSelected;
                     buildingStatusListView.ItemTapped += BuildingStatuslist_ItemSelected;
                 }
                 ShowHideSections(6);
@@ -1088,6 +1097,7 @@ namespace PelraVel.Views
                 {
                     finalTapeListView.IsVisible = true;
                     FinalTapeBtn.Text = "    Collapse";
+                    finalTapeListView.ItemTapped -= FinalTapelist_ItemSelected;
                     finalTapeListView.ItemTapped += FinalTapelist_ItemSelected;
                 }
                 ShowHideSections(7);
@@ -1237,8 +1247,8 @@ namespace PelraVel.Views
 
         /// <summary>
         /// Re-fetches all lookup data and rebuilds the customer, enquiry, contact, follow-up and
-        /// attachment lists with full templates. It then clears every section reference whose code
-        /// differs from ViewCode_Selected, so only the chosen section keeps a list view. Everything
+        /// attachment lists with full templates. It then hides every section's list whose code
+        /// differs from ViewCode_Selected, so only the chosen section's list stays open. Everything
         /// runs inside the continuation, so callers see the result only after the service replies.
         /// </summary>
         void SwitchView(int? ViewCode_Selected)
@@ -1449,72 +1459,70 @@ namespace PelraVel.Views
                     attachmentsListView.ItemTapped += AttachmentsListView_ItemSelected;
                     #region "View Opening Events - View Variables Disposal on View Switching"
                     // Each branch compares against one code. With ViewCode_Selected 8, every list
-                    // except enquiryListView is set to null and its button text is reset to
-                    // Expand.
+                    // except enquiryListView is hidden and its button text is reset to Expand.
                     if (ViewCode_Selected != 0)
                     {
-                        customerListView = null;
+                        if (customerListView != null) customerListView.IsVisible = false;
                         CustomerBtn.Text = "    Expand";
                     }
                     if (ViewCode_Selected != 1)
                     {
-                        companyAddrListView = null;
+                        if (companyAddrListView != null) companyAddrListView.IsVisible = false;
                         CompanyAddrBtn.Text = "    Expand";
                     }
                     if (ViewCode_Selected != 2)
                     {
-                        statusListView = null;
+                        if (statusListView != null) statusListView.IsVisible = false;
                         StatusBtn.Text = "    Expand";
                     }
                     if (ViewCode_Selected != 3)
                     {
-                        enquirySourceListView = null;
+                        if (enquirySourceListView != null) enquirySourceListView.IsVisible = false;
                         EnquirySourceBtn.Text = "    Expand";
                     }
                     if (ViewCode_Selected != 4)
                     {
-                        enquiryTypeListView = null;
+                        if (enquiryTypeListView != null) enquiryTypeListView.IsVisible = false;
                         EnquiryTypeBtn.Text = "    Expand";
                     }
                     if (ViewCode_Selected != 5)
                     {
-                        reminderListView = null;
+                        if (reminderListView != null) reminderListView.IsVisible = false;
                         ReminderBtn.Text = "    Expand";
                     }
                     if (ViewCode_Selected != 6)
                     {
-                        buildingStatusListView = null;
+                        if (buildingStatusListView != null) buildingStatusListView.IsVisible = false;
                         BuildingStatusBtn.Text = "    Expand";
                     }
                     if (ViewCode_Selected != 7)
                     {
-                        finalTapeListView = null;
+                        if (finalTapeListView != null) finalTapeListView.IsVisible = false;
                         FinalTapeBtn.Text = "    Expand";
                     }
                     if (ViewCode_Selected != 8)
                     {
-                        enquiryListView = null;
+                        if (enquiryListView != null) enquiryListView.IsVisible = false;
                         EnquiryListBtn.Text = "    Expand";
                     }
                     if (ViewCode_Selected != 9)
                     {
-                        contactsListView = null;
+                        if (contactsListView != null) contactsListView.IsVisible = false;
                         ContactListBtn.Text = "    Expand";
                     }
                     if (ViewCode_Selected != 10)
                     {
-                        followUpsListView = null;
+                        if (followUpsListView != null) followUpsListView.IsVisible = false;
                         FollowupsListBtn.Text = "    Expand";
                     }
                     if (ViewCode_Selected != 11)
                     {
-                        attachmentsListView = null;
+                        if (attachmentsListView != null) attachmentsListView.IsVisible = false;
                         AttachmentsListBtn.Text = "    Expand";
                     }
                     #endregion
-                    // The buttons are re-enabled after the references are cleared. A toggle on a
-                    // nulled section then does nothing until that section is selected through
-                    // SwitchView.
+                    // The buttons are re-enabled after the other lists are hidden; each section
+                    // keeps its list, so its toggle opens it again.
                     CustomerBtn.IsEnabled = true; CompanyAddrBtn.IsEnabled = true; StatusBtn.IsEnabled = true; EnquirySourceBtn.IsEnabled = true;
                     EnquiryTypeBtn.IsEnabled = true; ReminderBtn.IsEnabled = true; BuildingStatusBtn.IsEnabled = true; FinalTapeBtn.IsEnabled = true;
                     EnquiryListBtn.IsEnabled = true; ContactListBtn.IsEnabled = true; FollowupsListBtn.IsEnabled = true; AttachmentsListBtn.IsEnabled = true;
@@ -1776,6 +1784,7 @@ namespace PelraVel.Views
                 {
                     enquiryListView.IsVisible = true;
                     EnquiryListBtn.Text = "    Collapse";
+                    enquiryListView.ItemTapped -= Enquirylist_ItemSelected;
                     enquiryListView.ItemTapped += Enquirylist_ItemSelected;
                 }
                 ShowHideSections(8);
@@ -1797,6 +1806,7 @@ namespace PelraVel.Views
                 {
                     contactsListView.IsVisible = true;
                     ContactListBtn.Text = "    Collapse";
+                    contactsListView.ItemTapped -= Contactlist_ItemSelected;
                     contactsListView.ItemTapped += Contactlist_ItemSelected;
                 }
                 ShowHideSections(9);
@@ -1817,6 +1827,7 @@ namespace PelraVel.Views
                 {
                     followUpsListView.IsVisible = true;
                     FollowupsListBtn.Text = "    Collapse";
+                    followUpsListView.ItemTapped -= followUpsListView_ItemSelected;
                     followUpsListView.ItemTapped += followUpsListView_ItemSelected;
                 }
                 ShowHideSections(10);
@@ -1837,6 +1848,7 @@ namespace PelraVel.Views
                 {
                     attachmentsListView.IsVisible = true;
                     AttachmentsListBtn.Text = "    Collapse";
+                    attachmentsListView.ItemTapped -= AttachmentsListView_ItemSelected;
                     attachmentsListView.ItemTapped += AttachmentsListView_ItemSelected;
                 }
                 ShowHideSections(11);
@@ -1886,6 +1898,7 @@ namespace PelraVel.Views
                     lists[i].IsVisible = open;
                     buttons[i].Text = open ? "    Collapse" : "    Expand";
                     if (open)
+                        lists[i].ItemTapped -= taps[i];
                         lists[i].ItemTapped += taps[i];
                 }
             }
@@ -1913,11 +1926,13 @@ namespace PelraVel.Views
         /// <summary>
         /// Takes the enquiry chosen in the enquiry list (the list shown under its button, which a
         /// later SwitchView may have replaced in enquiryListView), keeps its ids at once and fills
-        /// the header fields when its details arrive. A reply for an enquiry no longer chosen is
-        /// dropped.
+        /// the header fields when its details arrive. Only the reply to the latest request fills
+        /// them, and only while that enquiry is still chosen, so a late reply never overwrites what
+        /// the user has typed since.
         /// </summary>
         void getEnquiryDetails()
         {
+            int request = ++enquiryDetailsRequest;
             SaleHeader chosen = (ShownList(EnquiryListBtn)?.SelectedItem ?? enquiryListView?.SelectedItem) as SaleHeader;
             if (chosen == null || chosen.SaleHeaderId == null || chosen.SaleHeaderId <= 0)
                 return;
@@ -1929,7 +1944,7 @@ namespace PelraVel.Views
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     SaleHeader details = t.Result;
-                    if (details != null && details.SaleHeaderId == ConvertTo.Integer(hfSaleHeader))
+                    if (details != null && request == enquiryDetailsRequest && details.SaleHeaderId == ConvertTo.Integer(hfSaleHeader))
                         ShowHeader(details);
                 });
             });

@@ -81,11 +81,11 @@ namespace PelraVel.Views
             try
             {
                 var Enquiry = SalesEnquiryViewModel.SelectedEnquiryId;
-                vmodel = new SalesEnquiryViewModel(Enquiry);
-                // A fresh view model means fresh event subscriptions, so SetInitialViewModel wires
-                // up history navigation and reset again. The handlers on the replaced instance are
-                // not reattached.
-                vmodel = SetInitialViewModel(vmodel);
+                // SetInitialViewModel wires up history navigation and reset for the fresh view
+                // model; the enquiry is loaded after it, so its dates are not reset to now.
+                vmodel = SetInitialViewModel(new SalesEnquiryViewModel());
+                vmodel.GetSalesEnquiryDetails(Enquiry);
+                vmodel.GetEnquiryPastFollowUpList(Enquiry);
                 BindingContext = vmodel;
             }
             catch (Exception)
@@ -121,8 +121,8 @@ namespace PelraVel.Views
                 ResponseResult rt = await vmodel.SaveSalesEnq();
                 int id = rt.code;
 
-                // The post is queued, so rt comes back before it runs (code 0): the view model
-                // itself resets the form and opens the history after "Saved Successfully".
+                // Codes 0 and -1 are treated as a failed save; only other codes reset the form and
+                // open the history.
                 if (rt.code != 0 && rt.code != -1 )
                 {
                     this.ResetControls();
@@ -133,6 +133,8 @@ namespace PelraVel.Views
             }
             catch (Exception ex)
             {
+                AlertConfig.SetMessage(ex.Message);
+                UserDialogs.Instance.Alert(AlertConfig);
             }
         }
         private void Reset_Clicked(object sender, EventArgs e)
