@@ -1898,8 +1898,10 @@ namespace PelraVel.Views
                     lists[i].IsVisible = open;
                     buttons[i].Text = open ? "    Collapse" : "    Expand";
                     if (open)
+                    {
                         lists[i].ItemTapped -= taps[i];
                         lists[i].ItemTapped += taps[i];
+                    }
                 }
             }
         }
