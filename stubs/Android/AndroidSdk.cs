@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Android's bindings of the Android SDK (Mono.Android): only the members that
-// 002_PelraVelDroid/src/MainActivity.cs calls. They act on the headless device (Headless.Phone).
+// PelraVel.Droid/MainActivity.cs calls. They act on the headless device (Headless.Phone).
 using System;
 using Android.Content;
 using Android.Content.PM;

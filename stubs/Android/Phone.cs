@@ -1,5 +1,5 @@
 // Stand-in for the Android device and OS around the app: the package installed from
-// 002_PelraVelDroid/Properties/AndroidManifest.xml, the launcher starting the MainLauncher activity,
+// PelraVel.Droid/Properties/AndroidManifest.xml, the launcher starting the MainLauncher activity,
 // the main thread's looper, open dialogs, toasts, activities started by intents, and process end.
 using System;
 using System.Collections.Concurrent;
