@@ -8,7 +8,7 @@ using Xunit;
 namespace PelraVel.Tests
 {
     /// <summary>
-    /// The customer box of the New Enquiry page (SalesEnquiry.3): J9 lookups, J10 enquiries and
+    /// The customer box of the New Enquiry page (SalesEnquiry.CustomerBox.cs): J9 lookups, J10 enquiries and
     /// contacts, J11 save, submit and add new; then the rules they rest on.
     /// </summary>
     public class CustomerBoxTests
