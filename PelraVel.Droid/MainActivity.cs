@@ -58,11 +58,7 @@ namespace PelraVel.Droid
         private async void CheckUpdate()
         {
 
-            bool needUpdateBool = false;
-            bool needUpdate = await NeedUpdate();
-            needUpdateBool = needUpdate;
-
-            if (needUpdateBool == true)
+            if (await NeedUpdate())
             {
                 AlertDialog.Builder alert = new Android.App.AlertDialog.Builder(this);
 

@@ -31,8 +31,6 @@ namespace PelraVel
 
             Application.Current.SavePropertiesAsync();
 
-            var IsLoggedIn = Current.Properties[Constants.App_Prop_IsUserLoggedIn].ToString();
-
             MainPage = new LoginPage();
 
             // The flag is a string compared case-insensitively; anything but "true", including the

@@ -408,8 +408,7 @@ namespace PelraVel.ViewModels
                                 }
                                 else if (result.code == -1)
                                 {
-                                    var msg = result.msg;
-                                    AlertConfig.SetMessage(msg);
+                                    AlertConfig.SetMessage(result.msg);
                                     await UserDialogs.Instance.AlertAsync(AlertConfig);
                                 }
 

@@ -73,10 +73,10 @@ namespace PelraVel.ViewModels
                     if (!string.IsNullOrWhiteSpace(strResponse))
                     {
                         ObservableCollection<SalesHistoryLstDet> lstOBCSalesEnquiryLstData = new ObservableCollection<SalesHistoryLstDet>();
-                        List<SalesHistoryLstDet> _lstGetSalesTeamMember = JsonConvert.DeserializeObject<List<SalesHistoryLstDet>>(strResponse);
+                        List<SalesHistoryLstDet> _lstGetSalesEnquiry = JsonConvert.DeserializeObject<List<SalesHistoryLstDet>>(strResponse);
                         // Each item is copied field by field into a fresh record. A field added to
                         // SalesHistoryLstDet must also be added here, or it stays at its default.
-                        foreach (SalesHistoryLstDet Item in _lstGetSalesTeamMember)
+                        foreach (SalesHistoryLstDet Item in _lstGetSalesEnquiry)
                         {
                             lstOBCSalesEnquiryLstData.Add(new SalesHistoryLstDet
                             {

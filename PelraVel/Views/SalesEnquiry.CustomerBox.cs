@@ -337,7 +337,7 @@ namespace PelraVel.Views
                         LayoutDefinition = new ListViewLinearLayout { ItemLength = 25 },
                         HorizontalOptions = LayoutOptions.FillAndExpand
                     };
-                    contactsListView.ItemTapped += ContactsListView_ItemSelected1;
+                    contactsListView.ItemTapped += ContactsListView_ItemSelected;
                     followUpsListView = new RadListView
                     {
                         ItemsSource = t.Result.SaleFollowups,
@@ -523,15 +523,13 @@ namespace PelraVel.Views
 
         private void AttachmentsListView_ItemSelected(object sender, Telerik.XamarinForms.DataControls.ListView.ItemTapEventArgs e)
         {
-            ViewCell temp = sender as ViewCell;
-            var cellType = temp.GetType();
-            var title = cellType.Name;
-            switch (title)
+            ViewCell cell = sender as ViewCell;
+            switch (cell.GetType().Name)
             {
                 case "ViewCell":
                     try
                     {
-                        StackLayout st1 = temp.View as StackLayout;
+                        StackLayout st1 = cell.View as StackLayout;
                         // Reads the id through fixed child positions. The outer first child must
                         // be a StackLayout whose first child is the id label. Both attachment
                         // templates (GetCustomers and SwitchView) build their cells in that shape.
@@ -547,12 +545,10 @@ namespace PelraVel.Views
             }
         }
 
-        private void ContactsListView_ItemSelected1(object sender, Telerik.XamarinForms.DataControls.ListView.ItemTapEventArgs e)
+        private void ContactsListView_ItemSelected(object sender, Telerik.XamarinForms.DataControls.ListView.ItemTapEventArgs e)
         {
-            ViewCell temp = sender as ViewCell;
-            var cellType = temp.GetType();
-            var title = cellType.Name;
-            switch (title)
+            ViewCell cell = sender as ViewCell;
+            switch (cell.GetType().Name)
             {
                 case "ViewCell":
                     try
@@ -581,10 +577,8 @@ namespace PelraVel.Views
 
         private void FollowUpsListView_ItemSelected(object sender, Telerik.XamarinForms.DataControls.ListView.ItemTapEventArgs e)
         {
-            ViewCell temp = sender as ViewCell;
-            var cellType = temp.GetType();
-            var title = cellType.Name;
-            switch (title)
+            ViewCell cell = sender as ViewCell;
+            switch (cell.GetType().Name)
             {
                 case "ViewCell":
                     try
@@ -638,10 +632,8 @@ namespace PelraVel.Views
         }
         private void Customerlist_ItemSelected(object sender, Telerik.XamarinForms.DataControls.ListView.ItemTapEventArgs e)
         {
-            ViewCell temp = sender as ViewCell;
-            var cellType = temp.GetType();
-            var title = cellType.Name;
-            switch (title)
+            ViewCell cell = sender as ViewCell;
+            switch (cell.GetType().Name)
             {
                 case "ViewCell":
                     StackLayout st1 = new StackLayout();
@@ -678,14 +670,14 @@ namespace PelraVel.Views
                             // For an existing customer, the account number is fetched
                             // asynchronously. The customer list closes before the reply arrives,
                             // so the entry appears later on the main thread.
-                            SYLEROApiService.GetCustomerAccNo(Convert.ToInt32(CustomerId)).ContinueWith((tca) =>
+                            SYLEROApiService.GetCustomerAccNo(Convert.ToInt32(CustomerId)).ContinueWith((accountTask) =>
                             {
                                 Device.BeginInvokeOnMainThread(() =>
                                 {
                                     // The reply string goes into both CustAcoountNo and a freshly
                                     // built editable entry. Each reply replaces whatever
                                     // customerInfoDisplay held before.
-                                    string CustAccNo = tca.Result; CustAcoountNo.Text = CustAccNo;
+                                    string CustAccNo = accountTask.Result; CustAcoountNo.Text = CustAccNo;
                                     StackLayout st2 = new StackLayout { Children = { new StackLayout { Orientation = StackOrientation.Horizontal, Padding = 1, Children = { new Label { Text = "Cust.Account No. ", FontSize = 12 }, new Entry { Text = CustAccNo, FontSize = 12, HorizontalOptions = LayoutOptions.FillAndExpand } } } }, Padding = 2 };
                                     customerInfoDisplay.Children.Clear();
                                     customerInfoDisplay.Children.Add(st2);
@@ -731,10 +723,8 @@ namespace PelraVel.Views
         }
         private void CompanyAddressList_ItemSelected(object sender, Telerik.XamarinForms.DataControls.ListView.ItemTapEventArgs e)
         {
-            ViewCell temp = sender as ViewCell;
-            var cellType = temp.GetType();
-            var title = cellType.Name;
-            switch (title)
+            ViewCell cell = sender as ViewCell;
+            switch (cell.GetType().Name)
             {
                 case "ViewCell":
                     try
@@ -786,10 +776,8 @@ namespace PelraVel.Views
         }
         void Statuslist_ItemSelected(object sender, Telerik.XamarinForms.DataControls.ListView.ItemTapEventArgs e)
         {
-            ViewCell temp = sender as ViewCell;
-            var cellType = temp.GetType();
-            var title = cellType.Name;
-            switch (title)
+            ViewCell cell = sender as ViewCell;
+            switch (cell.GetType().Name)
             {
                 case "ViewCell":
                     try
@@ -811,19 +799,19 @@ namespace PelraVel.Views
                         statusListView.IsVisible = false;
 
                         ///alert box for status
-                        int? EnqStatusId = ConvertTo.Integer(hfStatus.Text); string EAlrtTitle = ""; string EAlrtMsg = ""; string ESatu = selectedStatus.EnquiryStatus.ToLower(); int? SaleHeaderId = ConvertTo.Integer(hfSaleHeader.Text);
+                        int? EnqStatusId = ConvertTo.Integer(hfStatus.Text); string EAlrtTitle = ""; string EAlrtMsg = ""; string EStatusName = selectedStatus.EnquiryStatus.ToLower(); int? SaleHeaderId = ConvertTo.Integer(hfSaleHeader.Text);
                         // The service is asked for an alert in two cases: when the enquiry is
                         // unsaved (header id 0, null or -1), or when the status name contains one
                         // of the listed phrases. EAlrtMsg is still empty at this point, so its
                         // check always passes.
                         if ((SaleHeaderId == 0 || SaleHeaderId == null || SaleHeaderId == -1) ||
-                           (EAlrtMsg == "" && (ESatu.Contains("lost sale") || ESatu.Contains("lost order") || ESatu.Contains("closed") || ESatu.Contains("closure") || ESatu.Contains("lost - client"))))
+                           (EAlrtMsg == "" && (EStatusName.Contains("lost sale") || EStatusName.Contains("lost order") || EStatusName.Contains("closed") || EStatusName.Contains("closure") || EStatusName.Contains("lost - client"))))
                         {
-                            SYLEROApiService.GetAutoStatusBoxAlertSO(Convert.ToInt32(EnqStatusId)).ContinueWith((tscaa) =>
+                            SYLEROApiService.GetAutoStatusBoxAlertSO(Convert.ToInt32(EnqStatusId)).ContinueWith((alertTask) =>
                             {
                                 Device.BeginInvokeOnMainThread(() =>
                                 {
-                                    string sBoxStatus = tscaa.Result;
+                                    string sBoxStatus = alertTask.Result;
                                     // The service replies with a keyword, and each keyword maps to
                                     // a fixed title and message. Any other reply leaves the
                                     // message empty, so no dialog appears.
@@ -884,10 +872,8 @@ namespace PelraVel.Views
         }
         private void EnqSourcelist_ItemSelected(object sender, Telerik.XamarinForms.DataControls.ListView.ItemTapEventArgs e)
         {
-            ViewCell temp = sender as ViewCell;
-            var cellType = temp.GetType();
-            var title = cellType.Name;
-            switch (title)
+            ViewCell cell = sender as ViewCell;
+            switch (cell.GetType().Name)
             {
                 case "ViewCell":
                     try
@@ -930,10 +916,8 @@ namespace PelraVel.Views
         }
         private void EnqTypelist_ItemSelected(object sender, Telerik.XamarinForms.DataControls.ListView.ItemTapEventArgs e)
         {
-            ViewCell temp = sender as ViewCell;
-            var cellType = temp.GetType();
-            var title = cellType.Name;
-            switch (title)
+            ViewCell cell = sender as ViewCell;
+            switch (cell.GetType().Name)
             {
                 case "ViewCell":
                     try
@@ -976,10 +960,8 @@ namespace PelraVel.Views
         }
         private void Reminderlist_ItemSelected(object sender, Telerik.XamarinForms.DataControls.ListView.ItemTapEventArgs e)
         {
-            ViewCell temp = sender as ViewCell;
-            var cellType = temp.GetType();
-            var title = cellType.Name;
-            switch (title)
+            ViewCell cell = sender as ViewCell;
+            switch (cell.GetType().Name)
             {
                 case "ViewCell":
                     try
@@ -1022,10 +1004,8 @@ namespace PelraVel.Views
         }
         private void BuildingStatuslist_ItemSelected(object sender, Telerik.XamarinForms.DataControls.ListView.ItemTapEventArgs e)
         {
-            ViewCell temp = sender as ViewCell;
-            var cellType = temp.GetType();
-            var title = cellType.Name;
-            switch (title)
+            ViewCell cell = sender as ViewCell;
+            switch (cell.GetType().Name)
             {
                 case "ViewCell":
                     try
@@ -1047,11 +1027,11 @@ namespace PelraVel.Views
                         if ((SaleHeaderId == 0 || SaleHeaderId == null || SaleHeaderId == -1) ||
                            (EAlrtMsg == "" && (BStatName.Contains("re-building"))))
                         {
-                            SYLEROApiService.GetAutoStatusBoxAlertSO(Convert.ToInt32(BuildingStatusId)).ContinueWith((tscaa) =>
+                            SYLEROApiService.GetAutoStatusBoxAlertSO(Convert.ToInt32(BuildingStatusId)).ContinueWith((alertTask) =>
                             {
                                 Device.BeginInvokeOnMainThread(() =>
                                 {
-                                    string sBoxStatus = tscaa.Result;
+                                    string sBoxStatus = alertTask.Result;
                                     switch (sBoxStatus)
                                     {
                                         case "AlertMessage":
@@ -1105,10 +1085,8 @@ namespace PelraVel.Views
         }
         private void FinalTapelist_ItemSelected(object sender, Telerik.XamarinForms.DataControls.ListView.ItemTapEventArgs e)
         {
-            ViewCell temp = sender as ViewCell;
-            var cellType = temp.GetType();
-            var title = cellType.Name;
-            switch (title)
+            ViewCell cell = sender as ViewCell;
+            switch (cell.GetType().Name)
             {
                 case "ViewCell":
                     try
@@ -1133,10 +1111,8 @@ namespace PelraVel.Views
         }
         void Enquirylist_ItemSelected(object sender, Telerik.XamarinForms.DataControls.ListView.ItemTapEventArgs e)
         {
-            ViewCell temp = sender as ViewCell;
-            var cellType = temp.GetType();
-            var title = cellType.Name;
-            switch (title)
+            ViewCell cell = sender as ViewCell;
+            switch (cell.GetType().Name)
             {
                 case "ViewCell":
                     try
@@ -1165,17 +1141,15 @@ namespace PelraVel.Views
         }
         void Contactlist_ItemSelected(object sender, Telerik.XamarinForms.DataControls.ListView.ItemTapEventArgs e)
         {
-            ViewCell temp = sender as ViewCell;
-            var cellType = temp.GetType();
-            var title = cellType.Name;
-            switch (title)
+            ViewCell cell = sender as ViewCell;
+            switch (cell.GetType().Name)
             {
                 case "ViewCell":
                     try
                     {
                         var selectedContact = e.Item as SaleContact;
                         // A null or 0 ContactId counts as no selection. Unlike
-                        // ContactsListView_ItemSelected1, this handler also closes the contacts
+                        // ContactsListView_ItemSelected, this handler also closes the contacts
                         // list.
                         if (selectedContact.ContactId == null || selectedContact.ContactId == 0)
                             throw new Exception("No Contact selected");
@@ -1197,10 +1171,8 @@ namespace PelraVel.Views
         }
         void followUpsListView_ItemSelected(object sender, Telerik.XamarinForms.DataControls.ListView.ItemTapEventArgs e)
         {
-            ViewCell temp = sender as ViewCell;
-            var cellType = temp.GetType();
-            var title = cellType.Name;
-            switch (title)
+            ViewCell cell = sender as ViewCell;
+            switch (cell.GetType().Name)
             {
                 case "ViewCell":
                     try
@@ -1224,15 +1196,13 @@ namespace PelraVel.Views
         }
         void attachmentsListView_ItemSelected(object sender, Telerik.XamarinForms.DataControls.ListView.ItemTapEventArgs e)
         {
-            ViewCell temp = sender as ViewCell;
-            var cellType = temp.GetType();
-            var title = cellType.Name;
-            switch (title)
+            ViewCell cell = sender as ViewCell;
+            switch (cell.GetType().Name)
             {
                 case "ViewCell":
                     try
                     {
-                        StackLayout st1 = temp.View as StackLayout;
+                        StackLayout st1 = cell.View as StackLayout;
                         int? selValue = ConvertTo.Integer((st1.Children[0] as StackLayout).Children[0] as Label);
                         DisplayAlert("ViewCell SelectedIndex", Convert.ToString(selValue), "", "OK");
                     }
@@ -1371,7 +1341,7 @@ namespace PelraVel.Views
                             };
                         })
                     };
-                    contactsListView.ItemTapped += ContactsListView_ItemSelected1;
+                    contactsListView.ItemTapped += ContactsListView_ItemSelected;
                     followUpsListView = new RadListView
                     {
                         ItemsSource = t.Result.SaleFollowups,
@@ -1598,18 +1568,14 @@ namespace PelraVel.Views
                 }
                 else
                 {
-                    string SalesLeadNo;
-                    SalesLeadNo = hfSalesLeadNo.Text;
                     // The confirmation runs asynchronously. The dialog result and the submit are
                     // handled on the main thread in the continuation, after this method has
                     // returned.
-                    UserDialogs.Instance.Confirm("Yes", "No", "Confirm", "Do you really want to submit the Enquiry " + SalesLeadNo + " ?").ContinueWith((tic) =>
+                    UserDialogs.Instance.Confirm("Yes", "No", "Confirm", "Do you really want to submit the Enquiry " + hfSalesLeadNo.Text + " ?").ContinueWith((confirmTask) =>
                     {
                         Device.BeginInvokeOnMainThread(async () =>
                         {
-                            Boolean confirmation_dialog;
-                            confirmation_dialog = tic.Result;
-                            if (confirmation_dialog == true)
+                            if (confirmTask.Result)
                             {
                                 UserDialogs.Instance.Loading("Submitting...", null, null, true, MaskType.Gradient);
                                 string response = await this.submitSaleHeaderData();
@@ -1647,22 +1613,18 @@ namespace PelraVel.Views
                 UserDialogs.Instance.Confirm("Yes", "No", "Confirmation", "Do you want to create a new Sales Enquiry ?").ContinueWith((t) =>
                 {
                     Device.BeginInvokeOnMainThread(() => {
-                        Boolean confirmation_dialog;
-                        confirmation_dialog = t.Result;
-                        if (confirmation_dialog == true)
+                        if (t.Result)
                         {
                             // A fresh enquiry (header "0" or "-1") goes straight to the
                             // new-enquiry steps. Any other value asks a second confirmation before
                             // its details are reset.
                             if (hfSaleHeader.Text != "0" && hfSaleHeader.Text != "-1")
                             {
-                                UserDialogs.Instance.Confirm("Yes", "No", "Confirmation", "Are your sure you want to reset Enquiry Details ?").ContinueWith((td) =>
+                                UserDialogs.Instance.Confirm("Yes", "No", "Confirmation", "Are your sure you want to reset Enquiry Details ?").ContinueWith((resetTask) =>
                                 {
                                     Device.BeginInvokeOnMainThread(() =>
                                     {
-                                        Boolean reset_confirmation;
-                                        reset_confirmation = td.Result;
-                                        if (reset_confirmation == true)
+                                        if (resetTask.Result)
                                         {
                                             // The message is sent before isNewEnquiry is set.
                                             // Subscribers therefore run while the flag still holds
@@ -1742,10 +1704,8 @@ namespace PelraVel.Views
 
         private void EnquiryListView_ItemSelected(object sender, Telerik.XamarinForms.DataControls.ListView.ItemTapEventArgs e)
         {
-            ViewCell temp = sender as ViewCell;
-            var cellType = temp.GetType();
-            var title = cellType.Name;
-            switch (title)
+            ViewCell cell = sender as ViewCell;
+            switch (cell.GetType().Name)
             {
                 case "ViewCell":
                     try

@@ -119,7 +119,6 @@ namespace PelraVel.Views
             try
             {
                 ResponseResult rt = await vmodel.SaveSalesEnq();
-                int id = rt.code;
 
                 // Codes 0 and -1 are treated as a failed save; only other codes reset the form and
                 // open the history.
@@ -128,7 +127,7 @@ namespace PelraVel.Views
                     this.ResetControls();
                     // The navigation task is not awaited, so the click handler returns while the
                     // push is still in progress.
-                    var Close = NavigateToHistory();
+                    _ = NavigateToHistory();
                 }
             }
             catch (Exception ex)
@@ -263,7 +262,6 @@ namespace PelraVel.Views
                 {
                     AlertConfig.SetMessage(Constants.Msg_ErrorMaxLength);
                     UserDialogs.Instance.Alert(AlertConfig);
-                    var strEntry = Entry.Text;
                     Entry.TextChanged -= TextChangedEvent;
                     Entry.Text = e.OldTextValue;
                     Entry.TextChanged += TextChangedEvent;
@@ -286,7 +284,6 @@ namespace PelraVel.Views
                 {
                     AlertConfig.SetMessage(Constants.Msg_ErrorMaxLength);
                     await UserDialogs.Instance.AlertAsync(AlertConfig);
-                    var stredit = editor.Text;
                     // The handler is detached so that restoring OldTextValue does not raise
                     // TextChanged and run this check again.
                     editor.TextChanged -= TextChangedEvent;
