@@ -8,8 +8,8 @@ using Xunit;
 namespace PelraVel.Tests
 {
     /// <summary>
-    /// The customer box of the New Enquiry page (SalesEnquiry.CustomerBox.cs): J9 lookups, J10 enquiries and
-    /// contacts, J11 save, submit and add new; then the rules they rest on.
+    /// The customer box of the New Enquiry page (SalesEnquiry.CustomerBox.cs): lookups, enquiries and
+    /// contacts, save, submit and add new; then the rules they rest on.
     /// </summary>
     public class CustomerBoxTests
     {
@@ -67,7 +67,7 @@ namespace PelraVel.Tests
         }
 
         [Fact]
-        public void J9_SectionsFillAndOpenOneAtATime_PicksFillTheBox()
+        public void SectionsFillAndOpenOneAtATime_PicksFillTheBox()
         {
             using var app = OpenBox();
             // Once another list has been switched to (SwitchView's reply is in), each section
@@ -120,7 +120,7 @@ namespace PelraVel.Tests
         }
 
         [Fact]
-        public void J10_TappingAnEnquiryFillsTheHeader_AContactFillsTheContactFields()
+        public void TappingAnEnquiryFillsTheHeader_AContactFillsTheContactFields()
         {
             using var app = OpenBox();
             // An attachment row shows its id, once.
@@ -152,7 +152,7 @@ namespace PelraVel.Tests
         }
 
         [Fact]
-        public void J11_SaveCreatesThenUpdates_SubmitNeedsASavedEnquiry_AddNewStartsOver()
+        public void SaveCreatesThenUpdates_SubmitNeedsASavedEnquiry_AddNewStartsOver()
         {
             using var app = OpenBox();
             app.Do("tap Submit");

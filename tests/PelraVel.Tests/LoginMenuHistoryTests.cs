@@ -7,7 +7,7 @@ using Xunit;
 namespace PelraVel.Tests
 {
     /// <summary>
-    /// J3 (login), J4 (menu) and J6 (sales history), driven through the device's screen.
+    /// Login, the menu and the sales history, driven through the device's screen.
     /// </summary>
     public class LoginMenuHistoryTests
     {
@@ -24,7 +24,7 @@ namespace PelraVel.Tests
         }
 
         [Fact]
-        public void J3_Login_EmptyWrongAndRightPairs()
+        public void Login_EmptyWrongAndRightPairs()
         {
             // A '#' in the password reaches the service as part of the password.
             using var app = new AppHarness(before: h => h.Data.Employees.Find(e => e.UserName == "priya").Password = "Priya#123");
@@ -63,7 +63,7 @@ namespace PelraVel.Tests
         }
 
         [Fact]
-        public void J4_Menu_ShowsUserNavigatesAndLogsOut()
+        public void Menu_ShowsUserNavigatesAndLogsOut()
         {
             using var app = new AppHarness();
             app.Login("ravi", "Ravi@123");
@@ -104,7 +104,7 @@ namespace PelraVel.Tests
         }
 
         [Fact]
-        public void J6_History_ListSearchRefreshAndOpen()
+        public void History_ListSearchRefreshAndOpen()
         {
             using var app = new AppHarness();
             app.Login("ravi", "Ravi@123");
@@ -139,7 +139,7 @@ namespace PelraVel.Tests
         }
 
         [Fact]
-        public void J6_TeamSlider_OnlyForAdminsAndDirectors()
+        public void TeamSlider_OnlyForAdminsAndDirectors()
         {
             // Meena's id (5) is not her access type (2): the slider follows the access type.
             using var app = new AppHarness();

@@ -6,7 +6,7 @@ using Xunit;
 namespace PelraVel.Tests
 {
     /// <summary>
-    /// J7 (new sales enquiry) and J8 (open a sales enquiry from the history), through the screen.
+    /// A new sales enquiry, and one opened from the history, through the screen.
     /// </summary>
     public class SalesEnquiryTests
     {
@@ -34,7 +34,7 @@ namespace PelraVel.Tests
         }
 
         [Fact]
-        public void J7_NewEnquiry_Form()
+        public void NewEnquiry_Form()
         {
             using var app = NewEnquiry();
             var screen = app.Screen;
@@ -77,7 +77,7 @@ namespace PelraVel.Tests
         }
 
         [Fact]
-        public void J7_Save_MandatoryFields_ThenPostsResetsAndOpensHistory()
+        public void Save_MandatoryFields_ThenPostsResetsAndOpensHistory()
         {
             using var app = NewEnquiry();
             Alert(app, "tap Save", "Area Name Cannot be Empty");
@@ -121,7 +121,7 @@ namespace PelraVel.Tests
         }
 
         [Fact]
-        public void J8_OpenFromHistory_ShowsDetailsAndFollowUps_SaveUpdates()
+        public void OpenFromHistory_ShowsDetailsAndFollowUps_SaveUpdates()
         {
             using var app = new AppHarness(before: h => h.Data.FindEnquiry(102).InitiatedDateTime = null);
             app.Login("ravi", "Ravi@123");

@@ -5,13 +5,13 @@ using Xunit;
 
 namespace PelraVel.Tests
 {
-    // J1 start, J2 update check, J5 exit on back: the app started through MainActivity and driven on the screen.
+    // Start, update check, exit on back: the app started through MainActivity and driven on the screen.
     public class StartUpdateBackTests
     {
         const string Listing = "https://play.google.com/store/apps/details?id=com.sylero.pelravel";
 
         [Fact]
-        public void J1_FirstStartShowsLoginAndSeedsKeys_SavedLoginShowsMainPageAfterRestart()
+        public void FirstStartShowsLoginAndSeedsKeys_SavedLoginShowsMainPageAfterRestart()
         {
             using var app = new AppHarness();
             var screen = app.WaitFor("button: Login");
@@ -27,7 +27,7 @@ namespace PelraVel.Tests
         }
 
         [Fact]
-        public void J2_NewerStoreVersionAsksToUpdate_YesOpensTheListing()
+        public void NewerStoreVersionAsksToUpdate_YesOpensTheListing()
         {
             using var app = new AppHarness(before: h => h.Data.StoreVersion = "1.1");
             app.WaitFor("[dialog] New Update: You must download the newest version of this App.");
@@ -37,7 +37,7 @@ namespace PelraVel.Tests
         }
 
         [Fact]
-        public void J2_SameStoreVersionShowsNoDialog()
+        public void SameStoreVersionShowsNoDialog()
         {
             using var app = new AppHarness();
             var screen = app.WaitFor("button: Login");
@@ -46,7 +46,7 @@ namespace PelraVel.Tests
         }
 
         [Fact]
-        public void J2_UnreachableStoreOnlyToasts_NonNumericStoreVersionAsksNothing()
+        public void UnreachableStoreOnlyToasts_NonNumericStoreVersionAsksNothing()
         {
             using (var app = new AppHarness(storeUrl: "http://127.0.0.1:1/store/apps/details?id="))
             {
@@ -63,7 +63,7 @@ namespace PelraVel.Tests
         }
 
         [Fact]
-        public void J5_BackOnMainPageAsksToExit_CancelStays_YesSavesSettingsAndEnds()
+        public void BackOnMainPageAsksToExit_CancelStays_YesSavesSettingsAndEnds()
         {
             using var app = new AppHarness();
             app.Login("ravi", "Ravi@123");
