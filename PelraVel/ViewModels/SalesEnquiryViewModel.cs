@@ -328,12 +328,12 @@ namespace PelraVel.ViewModels
                     var objSelected = objSerHpr.GetWebServiceJsonResponse(Constants.Srv_GetPastFolloUpList + SalesHeaderId.ToString());
                     if (!string.IsNullOrWhiteSpace(objSelected))
                     {
-                        var postFollowUpData = new ObservableCollection<PastFollowUpDet>();
+                        var pastFollowUpData = new ObservableCollection<PastFollowUpDet>();
                         var GetPastFollowUp = JsonConvert.DeserializeObject<List<PastFollowUpDet>>(objSelected);
 
                         foreach (var itm in GetPastFollowUp)
                         {
-                            postFollowUpData.Add(new PastFollowUpDet
+                            pastFollowUpData.Add(new PastFollowUpDet
                             {
                                 FollowUpId = itm.FollowUpId,
                                 SalesHeaderId = itm.SalesHeaderId,
@@ -351,7 +351,7 @@ namespace PelraVel.ViewModels
                             });
                         }
 
-                        LstPastFollowUpData = postFollowUpData;
+                        LstPastFollowUpData = pastFollowUpData;
                     }
                 }
             }
